@@ -24,7 +24,7 @@ public class CapturePhoto : MonoBehaviour
     /// <summary>
     /// 截图整个屏幕
     /// </summary>
-    public void CaptureImage(Image image_, Texture2D texture)
+    public void CaptureImage(Image image_, Texture2D texture = null)
     {
         if (!Directory.Exists(ConstantValue.photoPath))
         {

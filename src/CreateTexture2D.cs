@@ -108,12 +108,12 @@ public class CreateTexture2D : MonoBehaviour
         int height = texture.height;
  
         //遍历处理所有像素
-        for (int i = 0; i < width - 1; i++)
+        for (int i = 0; i < width; i++)
         {
-            for (int j = 0; j < height - 1; j++)
+            for (int j = 0; j < height; j++)
             {
                 //获取像素点 然后按照90度赋值到新的位置
-                Color color = texture.GetPixel(width - i, height - j);
+                Color color = texture.GetPixel(width - 1 - i, height - 1 - j);
                 newTexture.SetPixel(j, width - 1 - i, color);
             }
         }
@@ -131,9 +131,9 @@ public class CreateTexture2D : MonoBehaviour
         int height = texture.height;
  
         //遍历处理所有像素
-        for (int i = 0; i < width - 1; i++)
+        for (int i = 0; i < width; i++)
         {
-            for (int j = 0; j < height - 1; j++)
+            for (int j = 0; j < height; j++)
             {
                 //获取像素点 然后按照90度赋值到新的位置
                 Color color = texture.GetPixel(i, j);

@@ -85,7 +85,7 @@ public class MainScriptsObj : MonoBehaviour
     public IEnumerator DelayStartMarker()
     {
         yield return new WaitForSeconds(1f);
-        MakerManager.Inst.GetMarkerGuideList();
+        MakerManager.Inst.GetMarkerGuideList(gpsPos.token);
     }
 
     public struct GifInfo

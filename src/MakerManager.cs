@@ -273,7 +273,7 @@ public class MakerManager : MonoBehaviour
                     {
                         MainScriptsObj.DebugMassage("MakerManager:"," 标记数量小于5:"+markerList.Count);
                         StartCoroutine(
-                            CreatCurrentMaker(obj, new Vector3(4, 2, 4), new Vector2(1, 1.5f), .5f,null,
+                            CreatCurrentMaker(obj, new Vector3(4, 2, 4), new Vector2(1, 1.5f), .5f,marker,
                                 MakerType.Board, 8));
                     }
                     else
