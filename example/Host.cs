@@ -2,6 +2,7 @@
 // frames, and carries out the activity's messages and the user's input, one command a line.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -220,10 +221,11 @@ public static class Host
     /// <summary>Runs frames for that long, at the pace of real time so that replies arrive.</summary>
     public static void Wait(float seconds)
     {
-        for (int frame = 0; frame < seconds * 60; frame++)
+        Stopwatch clock = Stopwatch.StartNew();
+        for (int frame = 1; frame <= seconds * 60; frame++)
         {
             PlayerLoop.RunFrame();
-            Thread.Sleep(16);
+            Thread.Sleep(Math.Max(0, frame * 1000 / 60 - (int)clock.ElapsedMilliseconds));
         }
     }
 

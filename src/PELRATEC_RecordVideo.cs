@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// 录像：每帧截取主摄像机，写入 Motion-JPEG 文件
+/// 录像：每帧截取主摄像机（屏幕一半大小），写入 Motion-JPEG 文件
 /// </summary>
 public class PELRATEC_RecordVideo : MonoBehaviour
 {
@@ -28,7 +28,7 @@ public class PELRATEC_RecordVideo : MonoBehaviour
     {
         if (video != null)
         {
-            byte[] frame = CreateTexture2D.CaptureCamera(Camera.main, new Rect(0, 0, Screen.width, Screen.height), null).EncodeToJPG();
+            byte[] frame = CreateTexture2D.CaptureCamera(Camera.main, new Rect(0, 0, Screen.width / 2, Screen.height / 2), null).EncodeToJPG();
             video.Write(frame, 0, frame.Length);
         }
     }

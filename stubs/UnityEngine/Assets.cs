@@ -59,12 +59,10 @@ namespace UnityEngine
         /// <summary>Copies from RenderTexture.active, where nothing was drawn: opaque black.</summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
-            for (int y = 0; y < (int)source.height; y++)
+            int columns = Math.Min((int)source.width, width - destX);
+            for (int y = destY; y < Math.Min(destY + (int)source.height, height); y++)
             {
-                for (int x = 0; x < (int)source.width; x++)
-                {
-                    SetPixel(destX + x, destY + y, new Color(0, 0, 0, 1));
-                }
+                Array.Fill(pixels, new Color(0, 0, 0, 1), y * width + destX, columns);
             }
         }
 

@@ -554,7 +554,7 @@ namespace UnityEngine
             return SceneObjects().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
         }
 
-        /// <summary>One frame: input, Start, Update, coroutines, OnGUI, then the pending destroys.</summary>
+        /// <summary>One frame: input, Start, UI events, Update, coroutines, OnGUI, then the pending destroys.</summary>
         public static void RunFrame()
         {
             frame++;
@@ -567,6 +567,7 @@ namespace UnityEngine
                     b.StartCoroutine(routine);
                 }
             }
+            DeliverPointerEvents();
             foreach (MonoBehaviour b in Behaviours().Where(b => b.started))
             {
                 if (b.enabledState && !b.destroyed)

@@ -77,17 +77,29 @@ namespace UnityEngine
 {
     public static partial class PlayerLoop
     {
-        /// <summary>A finger down on a UI object.</summary>
+        static readonly List<System.Action> pointerEvents = new List<System.Action>();
+
+        /// <summary>A finger down on a UI object, delivered in the next frame.</summary>
         internal static void Press(GameObject target)
         {
-            target.components.OfType<IPointerDownHandler>().ToList().ForEach(h => h.OnPointerDown(new PointerEventData()));
+            pointerEvents.Add(() => target.components.OfType<IPointerDownHandler>().ToList().ForEach(h => h.OnPointerDown(new PointerEventData())));
         }
 
         /// <summary>The finger up: OnPointerUp, then the button's onClick, Unity's order.</summary>
         internal static void Release(GameObject target)
         {
-            target.components.OfType<IPointerUpHandler>().ToList().ForEach(h => h.OnPointerUp(new PointerEventData()));
-            target.GetComponent<Button>()?.onClick.Invoke();
+            pointerEvents.Add(() =>
+            {
+                target.components.OfType<IPointerUpHandler>().ToList().ForEach(h => h.OnPointerUp(new PointerEventData()));
+                target.GetComponent<Button>()?.onClick.Invoke();
+            });
+        }
+
+        static void DeliverPointerEvents()
+        {
+            List<System.Action> events = pointerEvents.ToList();
+            pointerEvents.Clear();
+            events.ForEach(e => e());
         }
     }
 }
