@@ -123,7 +123,7 @@ public class SetMaker : MonoBehaviour
             bool iscur = false;
             RandPos = new Vector3(UnityEngine.Random.Range(min.x, max.x), UnityEngine.Random.Range(min.y, max.y), UnityEngine.Random.Range(min.z, max.z));
             //如果以标记对象位置为中心在范围Dis内有其他标记对象则重新生成
-            if (mD5Names.Where(a => Vector3.Distance(RandPos, GameObject.Find("MainCamera").transform.position) > CamDis.x && Vector3.Distance(RandPos, GameObject.Find("MainCamera").transform.position) < CamDis.y && IsInView(RandPos) && Vector3.Distance(RandPos, a.transform.position) > Dis).Count() == mD5Names.Count())
+            if (Vector3.Distance(RandPos, GameObject.Find("MainCamera").transform.position) > CamDis.x && Vector3.Distance(RandPos, GameObject.Find("MainCamera").transform.position) < CamDis.y && IsInView(RandPos) && mD5Names.Where(a => Vector3.Distance(RandPos, a.transform.position) > Dis).Count() == mD5Names.Count())
                 iscur = true;
             else
                 iscur = false;
