@@ -598,6 +598,9 @@ namespace UnityEngine
             coroutines.Clear();
             pendingDestroy.Clear();
             AndroidJavaObject.calls.Clear();
+            Input.touches.Clear();
+            Input.location.fix = null;
+            Input.deviceOrientation = DeviceOrientation.Portrait;
         }
     }
 }

@@ -1,0 +1,139 @@
+using UnityEngine;
+
+public class HelperTests : MarkerScene
+{
+    static float Distance(GameObject a, Vector3 b)
+    {
+        return Vector3.Distance(a.transform.localPosition, b);
+    }
+
+    [Fact]
+    public void PinchPullsMarkersToTheCameraAndSendsThemBack()
+    {
+        LaterStartWithAllMarkers();
+        GameObject text = Makers["text-1"].GameObject;
+        Vector3 stored = TouchControl.Parse(Makers["text-1"].Vector3);
+        float before = Distance(text, Vector3.zero);
+        Run("pinch 100 600");
+        Assert.InRange(Distance(text, Vector3.zero), before - 0.6f, before - 0.4f);
+        Run("pinch 600 100");
+        Assert.True(Distance(text, stored) < 0.1f);
+    }
+
+    [Fact]
+    public void GpsPlacesTheARCameraWhereLatLongPutsTheFix()
+    {
+        Start();
+        Run("send SetCamera RefreshGps");
+        Assert.Equal(LatLong.LatLonToVec(0, 0).position.ToString(), GameObject.Find("ARCamera").transform.position.ToString());
+        Run("gps 22.7236 114.2167");
+        Run("send SetCamera RefreshGps");
+        Assert.Equal(LatLong.LatLonToVec(22.7236f, 114.2167f).position.ToString(), GameObject.Find("ARCamera").transform.position.ToString());
+        Assert.NotEqual(LatLong.LatLonToVec(0, 0).position.ToString(), GameObject.Find("ARCamera").transform.position.ToString());
+    }
+
+    [Fact]
+    public void LatLonToVecOnTheEllipsoidAndOnTheSphere()
+    {
+        Assert.True(Vector3.Distance(new Vector3(7378.137f, 0, 0), LatLong.LatLonToVec(0, 0, 1000).position) < 0.01f);
+        Assert.True(Vector3.Distance(new Vector3(0, 0, 7378.137f), LatLong.LatLonToVec(0, 90, 1000).position) < 0.01f);
+        Assert.True(Vector3.Distance(Vector3.zero, LatLong.LatLonToVec(90, 0, 1000).position) < 0.01f);
+        Assert.True(Vector3.Distance(new Vector3(0, 0, 12756), LatLong.LatLonToVec(0, Math.PI / 2).position) < 0.01f);
+    }
+
+    [Fact]
+    public void VecToLatLonReadsAnEarthCentredPoint()
+    {
+        double lat = 30 * Math.PI / 180, lon = 60 * Math.PI / 180, e2 = 0.006694380004260718;
+        double n = 6378.137 / Math.Sqrt(1 - e2 * Math.Sin(lat) * Math.Sin(lat));
+        Vector3 point = new Vector3((float)((n + 1) * Math.Cos(lat) * Math.Cos(lon)), (float)((n + 1) * Math.Cos(lat) * Math.Sin(lon)), (float)((n * (1 - e2) + 1) * Math.Sin(lat)));
+        LatLong.GPS gps = LatLong.VecToLatLon(point);
+        Assert.Equal(30, gps.latitude, 3);
+        Assert.Equal(60, gps.longitude, 3);
+    }
+
+    [Fact]
+    public void WatermarkBlendsByItsAlphaAboveTheBottomCentre()
+    {
+        Texture2D background = new Texture2D(6, 6), mark = new Texture2D(2, 2);
+        for (int i = 0; i < 36; i++)
+        {
+            background.SetPixel(i % 6, i / 6, new Color(1, 1, 1, 1));
+        }
+        mark.SetPixel(0, 0, new Color(1, 0, 0, 1));
+        mark.SetPixel(1, 0, new Color(0, 0, 1, 0.5f));
+        CreateTexture2D.AddWatermark(background, mark);
+        Assert.Equal(new Color(1, 0, 0, 1), background.GetPixel(2, 2));
+        Assert.Equal(new Color(0.5f, 0.5f, 1, 0.75f), background.GetPixel(3, 2));
+        Assert.Equal(new Color(1, 1, 1, 1), background.GetPixel(2, 3));
+        Assert.Equal(new Color(1, 1, 1, 1), background.GetPixel(2, 1));
+    }
+
+    [Fact]
+    public void Md5SumIsLowercaseHex()
+    {
+        Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MarkerRequest.Md5Sum("abc"));
+        Assert.Equal("a7bac2239fcdcb3a067903d8077c4a07", MarkerRequest.Md5Sum("中文"));
+    }
+
+    [Fact]
+    public void DelayedActionAndBlockedClicksWaitTheirTime()
+    {
+        Start();
+        bool done = false;
+        GameObject button = new GameObject("button");
+        BoxCollider collider = button.AddComponent<BoxCollider>();
+        MakerManager.Inst.StartCoroutine(DelayDoAction.DelayToInvokeDo(() => done = true, 0.5f));
+        MakerManager.Inst.StartCoroutine(DelayDoAction.PreventDuplicateClicks(0.5f, button));
+        for (int frame = 0; frame < 29; frame++)
+        {
+            PlayerLoop.RunFrame();
+        }
+        Assert.False(done || collider.enabled);
+        PlayerLoop.RunFrame();
+        Assert.True(done && collider.enabled);
+    }
+
+    [Fact]
+    public void CurrentMarkerStandsAheadOfTheCameraFacingIt()
+    {
+        Start();
+        GameObject marker = new GameObject("marker");
+        SetMaker.Inst.SetCurrentMarker(marker, 2);
+        Assert.Equal("(0.0, 0.0, 2.0)", marker.transform.position.ToString());
+        Assert.Equal("(0.0, 0.0, -1.0)", marker.transform.forward.ToString());
+    }
+
+    [Fact]
+    public void DeleteMarkerGuideRemovesGuideMarkersOnly()
+    {
+        Start(null, false, null, "IsRecord", "1");
+        Run("send MainScriptsObj receiveLALUnity " + Location());
+        RunUntil(() => Makers.Count == 2);
+        Run("send MainScriptsObj publishMarkerUnity {\"id\":\"new-1\",\"markerType\":1} " + Me);
+        RunUntil(() => Makers.Count == 3);
+        MakerManager.Inst.DeleteMarkerGuide();
+        Assert.Equal(new[] { "new-1" }, Makers.Keys);
+    }
+
+    [Fact]
+    public void SimulateModeLoadsWithoutTheActivityAndItsButtonsWork()
+    {
+        Start(null, true);
+        RunUntil(() => Makers.Count == 6);
+        Assert.Empty(Calls);
+        Assert.Equal("刷新, Set0, Set1, ins, previewPhotoAlbum, shootComplete", string.Join(", ", GUI.drawn));
+        Run("click 675 75");
+        Run("click 275 75");
+        RunUntil(() => Makers.Count == 1);
+        Run("wait 0.5");
+        Vector3 before = Makers["picture-1"].GameObject.transform.position;
+        Run("click 275 275");
+        RunUntil(() => Makers.ContainsKey("picture-1") && Makers["picture-1"].GameObject.transform.position.ToString() != before.ToString());
+        Assert.InRange(Vector3.Distance(Makers["picture-1"].GameObject.transform.position, Vector3.zero), 1, 2);
+        Run("click 475 75");
+        Run("wait 1");
+        Run("click 275 75");
+        RunUntil(() => Makers.Count == 6);
+    }
+}
