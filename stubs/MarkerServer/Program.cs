@@ -95,10 +95,11 @@ public class MarkerStore
 
     public IResult Guidance(HttpRequest request)
     {
+        string user = User(request);
         lock (markers)
         {
             return Answer(0, new JsonArray(markers.Cast<JsonObject>().Where(m => (bool?)m["guide"] ?? false)
-                .Select(m => (JsonNode)Shown(m, request, User(request))).ToArray()), "ok");
+                .Select(m => (JsonNode)Shown(m, request, user)).ToArray()), "ok");
         }
     }
 

@@ -60,7 +60,7 @@ public class UniGifTexture : MonoBehaviour
 
     void Update()
     {
-        if (frames.Count > 0 && !pauseAnimation && Time.time + 0.0001f >= nextFrameTime && (loop || index < frames.Count - 1))
+        if (frames.Count > 0 && !pauseAnimation && Time.Reached(nextFrameTime) && (loop || index < frames.Count - 1))
         {
             Show((index + 1) % frames.Count);
         }

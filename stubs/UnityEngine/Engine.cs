@@ -18,6 +18,12 @@ namespace UnityEngine
         public static float time => PlayerLoop.frame / 60f;
 
         public static float deltaTime => 1f / 60;
+
+        /// <summary>Whether that moment has come; the tolerance absorbs the float drift of adding delays to the fixed step.</summary>
+        internal static bool Reached(float moment)
+        {
+            return time + 0.0001f >= moment;
+        }
     }
 
     public static class Screen
@@ -95,10 +101,9 @@ namespace UnityEngine
             return (T)Read(node, typeof(T));
         }
 
-        static Type[] Fields(Type type, out FieldInfo[] fields)
+        static FieldInfo[] Fields(Type type)
         {
-            fields = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
-            return fields.Select(f => f.FieldType).ToArray();
+            return type.GetFields(BindingFlags.Public | BindingFlags.Instance);
         }
 
         static JsonNode Write(object value, Type type)
@@ -122,8 +127,7 @@ namespace UnityEngine
             }
             value = value ?? Activator.CreateInstance(type);
             JsonObject obj = new JsonObject();
-            Fields(type, out FieldInfo[] fields);
-            foreach (FieldInfo field in fields)
+            foreach (FieldInfo field in Fields(type))
             {
                 obj[field.Name] = Write(field.GetValue(value), field.FieldType);
             }
@@ -155,8 +159,7 @@ namespace UnityEngine
                 return array;
             }
             object value = Activator.CreateInstance(type);
-            Fields(type, out FieldInfo[] fields);
-            foreach (FieldInfo field in fields)
+            foreach (FieldInfo field in Fields(type))
             {
                 JsonNode item = (node as JsonObject)?[field.Name];
                 if (item != null || field.FieldType.IsArray || (field.FieldType.IsClass && field.FieldType != typeof(string)))

@@ -419,7 +419,7 @@ namespace UnityEngine
             switch (wait)
             {
                 case WaitForSeconds _:
-                    return Time.time + 0.0001f >= waitUntil;
+                    return Time.Reached(waitUntil);
                 case Coroutine other:
                     return other.done;
                 case AsyncOperation operation:
