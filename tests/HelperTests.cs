@@ -35,10 +35,12 @@ public class HelperTests : MarkerScene
     [Fact]
     public void LatLonToVecOnTheEllipsoidAndOnTheSphere()
     {
-        Assert.True(Vector3.Distance(new Vector3(7378.137f, 0, 0), LatLong.LatLonToVec(0, 0, 1000).position) < 0.01f);
-        Assert.True(Vector3.Distance(new Vector3(0, 0, 7378.137f), LatLong.LatLonToVec(0, 90, 1000).position) < 0.01f);
-        Assert.True(Vector3.Distance(Vector3.zero, LatLong.LatLonToVec(90, 0, 1000).position) < 0.01f);
-        Assert.True(Vector3.Distance(new Vector3(0, 0, 12756), LatLong.LatLonToVec(0, Math.PI / 2).position) < 0.01f);
+        double lat = 60 * Math.PI / 180, lon = 30 * Math.PI / 180;
+        double w = 6378.137 / Math.Sqrt(1 - 0.006694380004260718 * Math.Sin(lat) * Math.Sin(lat));
+        Vector3 ellipsoid = new Vector3((float)((w + 1000) * Math.Cos(lat) * Math.Cos(lon)), 0, (float)((w + 1000) * Math.Cos(lat) * Math.Sin(lon)));
+        Assert.True(Vector3.Distance(ellipsoid, LatLong.LatLonToVec(60, 30, 1000).position) < 0.01f);
+        Vector3 sphere = new Vector3((float)(12756 * Math.Cos(lat) * Math.Cos(lon)), 0, (float)(12756 * Math.Cos(lat) * Math.Sin(lon)));
+        Assert.True(Vector3.Distance(sphere, LatLong.LatLonToVec(lat, lon).position) < 0.01f);
     }
 
     [Fact]
@@ -55,18 +57,24 @@ public class HelperTests : MarkerScene
     [Fact]
     public void WatermarkBlendsByItsAlphaAboveTheBottomCentre()
     {
-        Texture2D background = new Texture2D(6, 6), mark = new Texture2D(2, 2);
-        for (int i = 0; i < 36; i++)
+        Texture2D background = new Texture2D(9, 8), mark = new Texture2D(3, 2);
+        for (int i = 0; i < 72; i++)
         {
-            background.SetPixel(i % 6, i / 6, new Color(1, 1, 1, 1));
+            background.SetPixel(i % 9, i / 9, new Color(1, 1, 1, 1));
         }
-        mark.SetPixel(0, 0, new Color(1, 0, 0, 1));
-        mark.SetPixel(1, 0, new Color(0, 0, 1, 0.5f));
+        for (int i = 0; i < 6; i++)
+        {
+            mark.SetPixel(i % 3, i / 3, new Color(1, 0, 0, 1));
+        }
+        mark.SetPixel(1, 1, new Color(0, 0, 1, 0.5f));
         CreateTexture2D.AddWatermark(background, mark);
-        Assert.Equal(new Color(1, 0, 0, 1), background.GetPixel(2, 2));
-        Assert.Equal(new Color(0.5f, 0.5f, 1, 0.75f), background.GetPixel(3, 2));
-        Assert.Equal(new Color(1, 1, 1, 1), background.GetPixel(2, 3));
-        Assert.Equal(new Color(1, 1, 1, 1), background.GetPixel(2, 1));
+        for (int i = 0; i < 72; i++)
+        {
+            int x = i % 9, y = i / 9;
+            bool marked = x >= 3 && x < 6 && y >= 2 && y < 4;
+            Color expected = !marked ? new Color(1, 1, 1, 1) : x == 4 && y == 3 ? new Color(0.5f, 0.5f, 1, 0.75f) : new Color(1, 0, 0, 1);
+            Assert.Equal(expected, background.GetPixel(x, y));
+        }
     }
 
     [Fact]

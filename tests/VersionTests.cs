@@ -6,7 +6,10 @@ public class VersionTests : SceneTest
     {
         Start(status, false, server, "IsRecord", isRecord, "Current", current);
         Run("send MainScriptsObj sendARCoreVersionUnity " + version);
-        Run("wait 1");
+        for (int frame = 0; frame < 180 && Calls.Count < 2; frame++)
+        {
+            Host.Wait(1 / 60f);
+        }
         return Calls.Skip(1).ToList();
     }
 
