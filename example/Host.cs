@@ -35,7 +35,9 @@ public static class Host
         arCamera.AddComponent<LatLong>();
         new GameObject("ShowHideMaker");
         GameObject stopAudio = Child(new GameObject("Main_UI"), "StopAudio");
-        Child(stopAudio, "StopAudioIco").AddComponent<UniGifTexture>();
+        GameObject stopAudioIco = Child(stopAudio, "StopAudioIco");
+        stopAudioIco.AddComponent<UniGifTexture>().gifTextAsset = Resources.Load<TextAsset>("VoiceAnimation");
+        stopAudioIco.AddComponent<MeshRenderer>();
         stopAudio.SetActive(false);
         Pelratec_View view = new GameObject("Pelratec_View").AddComponent<Pelratec_View>();
         view.Back = Child(view.gameObject, "Back").AddComponent<Button>();

@@ -115,9 +115,6 @@ public class MainScriptsObj : MonoBehaviour
         {
             GetAJO().Call("UnitySplashHide");
         }
-        // The token is cleared after handing control to the host, so later marker requests made
-        // from gpsPos.token send an empty token.
-        gpsPos.token = "";
         DebugMassage("UnitySplashHide");
 
     }
@@ -278,7 +275,10 @@ public class MainScriptsObj : MonoBehaviour
         // Forces a collection before destroying and reloading all markers to free textures from
         // the old set.
         System.GC.Collect();
-        MakerManager.Inst.DeleteMaker();
+        if (MakerManager.Inst.flag)
+        {
+            MakerManager.Inst.DeleteMaker();
+        }
         MakerManager.Inst.SetMarkerList(gpsPos.token, gpsPos.longitude, gpsPos.latitude, tag, userId);
         DebugMassage("unityRefreshMarkers");
     }

@@ -111,7 +111,7 @@ public class MakerManager : MonoBehaviour
     RaycastHit hit;
     private AudioSource CurrentAudio;
     private bool IsCurrentAudioPlaying;
-    private bool flag = true;
+    public bool flag = true;
     private static bool IsOne = false;
     private static bool IsValidate = false;
     private static List<string> TempId = new List<string>();
@@ -343,10 +343,13 @@ public class MakerManager : MonoBehaviour
             Makers[andyObject.name] = myScript;
         }
 
-        // Boards are destroyed after secd seconds, but their Makers entry is not removed here.
         if (makerType == MakerType.Board)
         {
             yield return new WaitForSeconds(secd);
+            if (Makers.ContainsKey(_markerProperty.id) && Makers[_markerProperty.id].GameObject == andyObject)
+            {
+                Makers.Remove(_markerProperty.id);
+            }
             Destroy(andyObject);
         }
     }

@@ -40,6 +40,8 @@ public class MarkerTests : MarkerScene
         Assert.Equal("Morning coffee at the corner", Text("ShowHideMaker/text-1/content"));
         Assert.Equal("3", Text("ShowHideMaker/text-1/diggCount_num"));
         Assert.Equal("2\"", Text("ShowHideMaker/voice-1/voiceFrame_num"));
+        Assert.Equal("ICON-like-pre", TextureOf("ShowHideMaker/voice-1/diggCount_icon").name);
+        Assert.Equal("ICON-like-n", TextureOf("ShowHideMaker/text-1/diggCount_icon").name);
         RunUntil(() => TextureOf("ShowHideMaker/picture-1/picture_v") != null && TextureOf("ShowHideMaker/voice-1/voiceFrame") != null
             && Host.Find("ShowHideMaker/voice-1/voiceFrame").GetComponent<AudioSource>().clip != null && TextureOf("ShowHideMaker/text-1/Head") != null);
         Assert.Equal("My_Bg_V", TextureOf("ShowHideMaker/picture-1/picture_v/Bg").name);
@@ -67,15 +69,25 @@ public class MarkerTests : MarkerScene
         Run("wait 8");
         Assert.Throws<ArgumentException>(() => Host.Find("Flag(Clone)"));
         Assert.Throws<ArgumentException>(() => Host.Find("ShowHideMaker/board-1"));
+        Assert.DoesNotContain("board-1", Makers.Keys);
         Run("send MainScriptsObj stopVoiceUnity");
         Run("send MainScriptsObj restoreSpaceMode");
         Assert.Contains("UnityRestoreSpaceMode", Calls);
     }
 
     [Fact]
-    public void TagOneWithNoMarkersShowsTheOtherNotice()
+    public void TagOneListsTheUsersOwnMarkers()
     {
         LaterStart("1");
+        RunUntil(() => Makers.Count == 1);
+        Assert.Equal(new[] { "picture-1" }, Makers.Keys);
+        Assert.Null(GameObject.Find("Flag(Clone)"));
+    }
+
+    [Fact]
+    public void TagOneWithNoMarkersShowsTheOtherNotice()
+    {
+        LaterStart("1", token: "");
         RunUntil(() => GameObject.Find("Flag(Clone)") != null);
         Assert.StartsWith("你还没有在这里发过标记噢", Text("Flag(Clone)/title"));
         Assert.Empty(Makers);
@@ -86,13 +98,13 @@ public class MarkerTests : MarkerScene
     {
         LaterStartWithAllMarkers();
         GameObject text = Makers["text-1"].GameObject;
-        Run("send MainScriptsObj receiveLALUnity " + Location());
         Run("send MainScriptsObj refreshMarkersUnity 1 " + Me);
-        Run("send MainScriptsObj refreshMarkersUnity 0 " + Me);
         Assert.True(text == null);
         RunUntil(() => Makers.Count == 1);
+        Run("send MainScriptsObj refreshMarkersUnity 0 " + Me);
         Run("wait 1");
         Assert.Equal(new[] { "picture-1" }, Makers.Keys);
+        Assert.True(Makers["picture-1"].GameObject != null);
     }
 
     [Fact]
@@ -125,6 +137,19 @@ public class MarkerTests : MarkerScene
         RunUntil(() => Makers.Count == 1);
         Assert.Same(picture, Makers["picture-1"].GameObject);
         Assert.True(picture != null);
+    }
+
+    [Fact]
+    public void SimulateRefreshBringsTheBoardBackForEightSeconds()
+    {
+        Start(null, true);
+        RunUntil(() => Makers.Count == 6);
+        Run("wait 8");
+        Run("click 275 75");
+        RunUntil(() => Makers.ContainsKey("board-1") && Makers["board-1"].GameObject != null);
+        Run("wait 8");
+        Assert.DoesNotContain("board-1", Makers.Keys);
+        Assert.Throws<ArgumentException>(() => Host.Find("ShowHideMaker/board-1"));
     }
 
     [Fact]

@@ -16,6 +16,19 @@ public class TapTests : MarkerScene
 
     static bool StopAudioShown => Host.Find("Main_UI/StopAudio").activeSelf;
 
+    /// <summary>The voice animations' frames, then again a little later.</summary>
+    static (string, string)[] Animation(params string[] paths)
+    {
+        string[] before = paths.Select(p => TextureOf(p).name).ToArray();
+        Run("wait 0.15");
+        return before.Zip(paths.Select(p => TextureOf(p).name)).ToArray();
+    }
+
+    static void AssertStill(string id)
+    {
+        Assert.All(Animation("ShowHideMaker/" + id + "/voiceFramexulei"), f => Assert.Equal(("gif frame 0", "gif frame 0"), f));
+    }
+
     static int ServerCount(string id)
     {
         string list = new HttpClient().GetStringAsync(Server + "/marker/now/space/list?longitude=114.2167&latitude=22.7236&tag=0").Result;
@@ -39,7 +52,6 @@ public class TapTests : MarkerScene
     public void TapOnTheLikeIconLikesAndUnlikesWithAToken()
     {
         LaterStartWithAllMarkers();
-        Run("send MainScriptsObj receiveLALUnity " + Location());
         int before = ServerCount("gif-1");
         Tap("ShowHideMaker/gif-1/diggCount_icon");
         RunUntil(() => Text("ShowHideMaker/gif-1/diggCount_num") == (before + 1).ToString());
@@ -54,7 +66,7 @@ public class TapTests : MarkerScene
     [Fact]
     public void TapOnTheLikeIconWithoutATokenAsksToLogIn()
     {
-        LaterStartWithAllMarkers();
+        LaterStartWithAllMarkers("");
         Tap("ShowHideMaker/gif-1/diggCount_icon");
         Assert.Equal("UnityLogin", Calls.Last());
         Run("wait 0.5");
@@ -67,7 +79,6 @@ public class TapTests : MarkerScene
         LaterStart("1");
         Run("send MainScriptsObj publishMarkerUnity {\"id\":\"unknown-1\",\"markerType\":1,\"diggCount\":2} " + Me);
         RunUntil(() => Makers.ContainsKey("unknown-1"));
-        Run("send MainScriptsObj receiveLALUnity " + Location());
         Tap("ShowHideMaker/unknown-1/diggCount_icon");
         Run("wait 1");
         Assert.Equal("2", Text("ShowHideMaker/unknown-1/diggCount_num"));
@@ -92,45 +103,55 @@ public class TapTests : MarkerScene
         Run("wait 8");
         Run("send MainScriptsObj publishMarkerUnity {\"id\":\"voice-2\",\"markerType\":3,\"markerMedias\":[{\"mediaKey\":\"" + Server + "/media/voice.wav\",\"mediaType\":\"wav\",\"duration\":2}]} " + Me);
         RunUntil(() => Makers.ContainsKey("voice-2") && Voice("voice-2").clip != null && Voice("voice-1").clip != null);
+        AssertStill("voice-1");
         Tap("ShowHideMaker/voice-1/voiceFrame");
         Assert.True(Voice("voice-1").isPlaying && StopAudioShown);
+        Assert.All(Animation("ShowHideMaker/voice-1/voiceFramexulei", "Main_UI/StopAudio/StopAudioIco"), f => Assert.NotEqual(f.Item1, f.Item2));
         Tap("ShowHideMaker/voice-1/voiceFrame");
         Assert.False(Voice("voice-1").isPlaying || StopAudioShown);
+        AssertStill("voice-1");
         Tap("ShowHideMaker/voice-1/voiceFrame");
         Tap("ShowHideMaker/voice-2/voiceFrame");
         Assert.True(Voice("voice-2").isPlaying && !Voice("voice-1").isPlaying);
         Run("wait 1.6");
         Assert.False(Voice("voice-2").isPlaying || StopAudioShown);
+        AssertStill("voice-2");
         Tap("ShowHideMaker/voice-1/voiceFrame");
         Run("send MainScriptsObj stopVoiceUnity");
         Assert.False(Voice("voice-1").isPlaying || StopAudioShown);
+        AssertStill("voice-1");
+    }
+
+    /// <summary>How many frames each of the GIF's pictures stays, in the GIF's order.</summary>
+    static List<int> Delays(string path)
+    {
+        SortedDictionary<string, int> delays = new SortedDictionary<string, int>();
+        string shown = TextureOf(path).name;
+        for (int frame = 1, since = -1; frame <= 90; frame++)
+        {
+            PlayerLoop.RunFrame();
+            if (TextureOf(path).name != shown)
+            {
+                if (since >= 0)
+                {
+                    delays[shown] = frame - since;
+                }
+                shown = TextureOf(path).name;
+                since = frame;
+            }
+        }
+        return delays.Values.ToList();
     }
 
     [Fact]
-    public void GifShowsItsFramesAtTheirDelays()
+    public void EachPictureShowsItsOwnPictureAndEachGifItsOwnFramesAtTheirDelays()
     {
-        LaterStartWithAllMarkers();
-        RunUntil(() => TextureOf("ShowHideMaker/gif-1/picture_a") != null);
-        List<string> seen = new List<string>();
-        for (int frame = 0; frame < 72; frame++)
-        {
-            seen.Add(TextureOf("ShowHideMaker/gif-1/picture_a").name);
-            PlayerLoop.RunFrame();
-        }
-        List<int> runs = new List<int>();
-        for (int i = 1, length = 1; i <= seen.Count; i++, length++)
-        {
-            if (i == seen.Count || seen[i] != seen[i - 1])
-            {
-                runs.Add(length);
-                length = 0;
-            }
-        }
-        int next = int.Parse(seen[0].Split(' ').Last());
-        string[] order = seen.Distinct().ToArray();
-        Assert.Equal(Enumerable.Range(0, 3).Select(k => "gif frame " + (next + k) % 3), order);
-        int[] delays = { 6, 12, 18 };
-        Assert.Equal(runs.Skip(1).Take(3), Enumerable.Range(1, 3).Select(k => delays[(next + k) % 3]));
+        LaterStart("0", "22.7436");
+        RunUntil(() => Makers.Count == 3 && new[] { "landscape-1", "gif-2", "gif-3" }.All(id => TextureOf("ShowHideMaker/" + id + "/picture_a") != null));
+        Assert.Equal(new[] { 6, 12, 18 }, Delays("ShowHideMaker/gif-2/picture_a"));
+        Assert.Equal(new[] { 3, 15 }, Delays("ShowHideMaker/gif-3/picture_a"));
+        Assert.Equal((40, 30), (TextureOf("ShowHideMaker/landscape-1/picture_a").width, TextureOf("ShowHideMaker/landscape-1/picture_a").height));
+        Assert.Equal(6, TextureOf("ShowHideMaker/gif-3/picture_a").width);
     }
 
     [Fact]

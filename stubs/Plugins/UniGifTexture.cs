@@ -19,7 +19,7 @@ public class UniGifTexture : MonoBehaviour
     public TextAsset gifTextAsset;
     public List<byte> TextAssetBytes;
     public bool pauseAnimation;
-    readonly List<(Texture2D texture, float delay)> frames = new List<(Texture2D, float)>();
+    List<(Texture2D texture, float delay)> frames = new List<(Texture2D, float)>();
     int index;
     float nextFrameTime;
     bool loop;
@@ -52,9 +52,10 @@ public class UniGifTexture : MonoBehaviour
         Show(0);
     }
 
+    /// <summary>Stops, with a list of frames of its own: Instantiate's copy shares the original's.</summary>
     public void Stop()
     {
-        frames.Clear();
+        frames = new List<(Texture2D, float)>();
         index = 0;
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (not Unity's code): textures kept as pixels, sprites, and the
 // resources under src/Resources as copied beside the build (PNG images and the stand-in's own
-// prefab format: JSON with name, active, position, scale, component type names, children).
+// prefab format: JSON with name, active, position, scale, component type names, fields set to a
+// resource by path, children).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -167,6 +168,10 @@ namespace UnityEngine
                 {
                     asset = ReadPrefab(JsonNode.Parse(File.ReadAllText(file + ".json")));
                 }
+                else if (type == typeof(TextAsset) && File.Exists(file + ".bytes"))
+                {
+                    asset = new TextAsset { name = Path.GetFileName(path), bytes = File.ReadAllBytes(file + ".bytes") };
+                }
                 else if (type != typeof(GameObject) && File.Exists(file + ".png"))
                 {
                     Texture2D texture = Texture2D.Decode(File.ReadAllBytes(file + ".png"));
@@ -197,6 +202,11 @@ namespace UnityEngine
             {
                 obj.AddComponent(AppDomain.CurrentDomain.GetAssemblies()
                     .Select(a => a.GetType((string)type) ?? a.GetType("UnityEngine." + type)).First(t => t != null));
+            }
+            foreach (KeyValuePair<string, JsonNode> field in node["fields"]?.AsObject() ?? new JsonObject())
+            {
+                Component component = obj.components.First(c => c.GetType().GetField(field.Key) != null);
+                component.GetType().GetField(field.Key).SetValue(component, Load((string)field.Value, component.GetType().GetField(field.Key).FieldType));
             }
             foreach (JsonNode child in node["children"]?.AsArray() ?? new JsonArray())
             {
