@@ -19,7 +19,7 @@ public class UniGifTexture : MonoBehaviour
     public TextAsset gifTextAsset;
     public List<byte> TextAssetBytes;
     public bool pauseAnimation;
-    List<(Texture2D texture, float delay)> frames = new List<(Texture2D, float)>();
+    readonly List<(Texture2D texture, float delay)> frames = new List<(Texture2D, float)>();
     int index;
     float nextFrameTime;
     bool loop;
@@ -52,10 +52,9 @@ public class UniGifTexture : MonoBehaviour
         Show(0);
     }
 
-    /// <summary>Stops, with a list of frames of its own: Instantiate's copy shares the original's.</summary>
     public void Stop()
     {
-        frames = new List<(Texture2D, float)>();
+        frames.Clear();
         index = 0;
     }
 

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using StbImageSharp;
 using StbImageWriteSharp;
@@ -206,7 +207,8 @@ namespace UnityEngine
             foreach (KeyValuePair<string, JsonNode> field in node["fields"]?.AsObject() ?? new JsonObject())
             {
                 Component component = obj.components.First(c => c.GetType().GetField(field.Key) != null);
-                component.GetType().GetField(field.Key).SetValue(component, Load((string)field.Value, component.GetType().GetField(field.Key).FieldType));
+                FieldInfo member = component.GetType().GetField(field.Key);
+                member.SetValue(component, Load((string)field.Value, member.FieldType));
             }
             foreach (JsonNode child in node["children"]?.AsArray() ?? new JsonArray())
             {

@@ -381,10 +381,15 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A new script given the original's public fields: Instantiate copies what Unity serializes.</summary>
         internal override Component Clone()
         {
-            MonoBehaviour clone = (MonoBehaviour)base.Clone();
-            clone.awoken = clone.enabledState = clone.started = false;
+            MonoBehaviour clone = (MonoBehaviour)Activator.CreateInstance(GetType());
+            foreach (FieldInfo field in GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            {
+                field.SetValue(clone, field.GetValue(this));
+            }
+            clone.enabled = enabled;
             return clone;
         }
     }
