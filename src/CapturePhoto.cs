@@ -49,8 +49,6 @@ public class CapturePhoto : MonoBehaviour
                 new Vector2(0, 0));
             image_.GetComponent<Image>().sprite = sprite;
             bytes_ = currentMat.EncodeToJPG();
-            // The name is built from unpadded time parts, so two captures in the same second
-            // overwrite the same file.
             imagePath_ = ConstantValue.photoPath + GetCurTime() + ".jpg";
             File.WriteAllBytes(imagePath_, bytes_);
             yield return new WaitForEndOfFrame();
@@ -61,8 +59,8 @@ public class CapturePhoto : MonoBehaviour
     /// </summary>
     public void SavePhotoToAlbum(System.Action<string> imagePath)
     {
-        // bytes_ stays null until a capture has run, and this check reads its Length.
-        if (bytes_.Length != 0 && !imagePath.Equals(""))
+        // bytes_ stays null until a capture has run, and again once the retake deletes it.
+        if (bytes_ != null && bytes_.Length != 0 && !imagePath.Equals(""))
         {
             imagePath.Invoke(imagePath_);
             Debug.Log(string.Format("截屏了一张图片: {0}", imagePath_));
@@ -79,14 +77,13 @@ public class CapturePhoto : MonoBehaviour
         if (File.Exists(imagePath_))
         {
             File.Delete(imagePath_);
+            bytes_ = null;
         }
     }
 
 
     private string GetCurTime()
     {
-        // Parts are not zero-padded; for example 2024-1-5 3:07:09 gives "202415379".
-        return DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString() + DateTime.Now.Day.ToString()
-               + DateTime.Now.Hour.ToString() + DateTime.Now.Minute.ToString() + DateTime.Now.Second.ToString();
+        return DateTime.Now.ToString("yyyyMMddHHmmssfff");
     }
 }

@@ -153,10 +153,9 @@ public class CreateMarker : MonoBehaviour
                 });
                 
                 //名字过长隐藏
-                if (property.authorUser.nickname.Length >= 6)
+                if (property.authorUser.nickname.Length > 6)
                 {
-                    property.authorUser.nickname = property.authorUser.nickname.Substring(0, 6)+"...";
-                    userName.GetComponent<VTextInterface>().RenderText = property.authorUser.nickname;
+                    userName.GetComponent<VTextInterface>().RenderText = property.authorUser.nickname.Substring(0, 6)+"...";
                 }
                 else
                 {

@@ -20,8 +20,7 @@ public class CreateTexture2D : MonoBehaviour
         rt.filterMode = FilterMode.Trilinear;
      
            
-        // The camera's previous target is saved here and destroyed below instead of being
-        // restored, and the camera is left with a null target.
+        // The camera's previous target is saved here and given back below.
         RenderTexture prt = camera.targetTexture;
         camera.targetTexture = rt;
         // Rendering by hand fills rt now instead of waiting for the normal frame render.
@@ -39,6 +38,7 @@ public class CreateTexture2D : MonoBehaviour
         screenShot.Apply();
  
         // 重置相关参数
+        Texture2D unrotated = screenShot;
         if (Input.deviceOrientation == DeviceOrientation.LandscapeLeft)
         {
             // The rotated texture is a new object with width and height swapped, for example
@@ -49,9 +49,12 @@ public class CreateTexture2D : MonoBehaviour
         {
             screenShot = rotateRight(screenShot);
         }
-        camera.targetTexture = null;
+        camera.targetTexture = prt;
         GameObject.Destroy(rt);
-        GameObject.Destroy(prt);
+        if (screenShot != unrotated)
+        {
+            GameObject.Destroy(unrotated);
+        }
         RenderTexture.active = null;
         // 返回截图
         return screenShot;

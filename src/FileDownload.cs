@@ -159,9 +159,9 @@ using UnityEngine.Networking;
         UnityWebRequest.Delete(url);
         UnityWebRequest uwr = UnityWebRequest.Get(url);
         yield return uwr.SendWebRequest();
-        // isDone is true after any finish, including an error, so the callback may receive an
-        // error body or empty data.
-        if (uwr.isDone)
+        // isDone is true after any finish, including an error, so the error is checked too; on
+        // error the callback is not invoked.
+        if (uwr.isDone && String.IsNullOrEmpty(uwr.error))
         {
             var data = uwr.downloadHandler.data;
             List<byte> ydata = new List<byte>();
@@ -178,9 +178,9 @@ using UnityEngine.Networking;
     {
         UnityWebRequest.Delete(url);
         UnityWebRequest request = new UnityWebRequest(url);
-        // uint.MaxValue is used as the CRC argument, and progress is reported for the whole bundle
-        // download.
-        DownloadHandlerAssetBundle handlerAssetBundle = new DownloadHandlerAssetBundle(request.url, uint.MaxValue);
+        // A CRC argument of 0 skips the checksum test, and progress is reported for the whole
+        // bundle download.
+        DownloadHandlerAssetBundle handlerAssetBundle = new DownloadHandlerAssetBundle(request.url, 0);
         request.downloadHandler = handlerAssetBundle;
         //AB包下载进度跟普通不同
         if (progress != null)

@@ -21,7 +21,7 @@ public class LatLong : MonoBehaviour
 
     public void SetPos(double latitude, double longitude)
     {
-        transform.position = LatLonToVec(latitude, longitude).position;
+        transform.position = LatLonToVec(latitude, longitude, 1000).position;
     }
 
     public static Pose LatLonToVec(double latitude, double longitude, double altitude = 1000)
@@ -54,15 +54,14 @@ public class LatLong : MonoBehaviour
     public static GPS gps;
     public static GPS VecToLatLon(Vector3 vec, double altitude = 1000)
     {
-        // The planar radius is taken from x and y here, while LatLonToVec puts the horizontal pair
-        // in x and z, so the two axes conventions differ.
-        double d = Math.Sqrt((double)(vec.x * vec.x + vec.y * vec.y));
-        double theta = Math.Atan2((vec.z * EquatorRadius), (d * PolarRadius));
+        // Y-up as LatLonToVec writes it: the planar radius from x and z, the height from y.
+        double d = Math.Sqrt((double)(vec.x * vec.x + vec.z * vec.z));
+        double theta = Math.Atan2((vec.y * EquatorRadius), (d * PolarRadius));
         double eDash = EccentricitySquared / (1 - EccentricitySquared);
         double stheta = Math.Sin(theta);
         double ctheta = Math.Cos(theta);
-        double k = Math.Atan((vec.z + eDash * PolarRadius * stheta * stheta * stheta) / (d - EccentricitySquared * EquatorRadius * ctheta * ctheta * ctheta));
-        double phi = Math.Atan2((double)vec.y, (double)vec.x);
+        double k = Math.Atan((vec.y + eDash * PolarRadius * stheta * stheta * stheta) / (d - EccentricitySquared * EquatorRadius * ctheta * ctheta * ctheta));
+        double phi = Math.Atan2((double)vec.z, (double)vec.x);
         double sphi = Math.Sin(k);
         double W = EquatorRadius / Math.Sqrt(1 - EccentricitySquared * sphi * sphi);
         // The altitude parameter is overwritten locally and never returned to the caller.

@@ -39,7 +39,7 @@ public class MainScriptsObj : MonoBehaviour
     /// <summary>
     /// 判断切换前后置摄像头
     /// </summary>
-    private int isReversal;
+    private int isReversal = 1;
     /// <summary>
     /// 测试
     /// </summary>
@@ -403,9 +403,8 @@ public class MainScriptsObj : MonoBehaviour
         DebugMassage("接收到地址!!!!!!!!!!!!!!!!!!file://" + path);
         FileDownload.Inst.GetTexture("file://"+path, 0, null, (texture) =>
         {
-            // The rectangle is fixed at 800x800, so Sprite.Create throws for any texture smaller
-            // than that.
-            Sprite sprite = Sprite.Create(texture, new Rect(0, 0, 800, 800), Vector2.zero);
+            // At most 800x800 from the bottom-left corner, and no more than the texture has.
+            Sprite sprite = Sprite.Create(texture, new Rect(0, 0, Math.Min(800, texture.width), Math.Min(800, texture.height)), Vector2.zero);
             Pelratec_View.Instance.Photo.gameObject.GetComponent<Image>().sprite = sprite;
         });
     }
@@ -531,9 +530,10 @@ public class MainScriptsObj : MonoBehaviour
         Pelratec_View.Instance.Photo.gameObject.SetActive(false);
         Pelratec_View.Instance.Reversal.gameObject.SetActive(false);
         Pelratec_View.Instance.Photo.gameObject.SetActive(false);
-        // Leaving AR always resets to the back camera and its icon, but isReversal is not reset,
-        // so the next toggle may not change direction.
+        // Leaving AR always resets to the back camera, its icon and isReversal, so the next toggle
+        // switches to the front.
         ARCoreAndroidLifecycleManager.Instance.SessionComponent.DeviceCameraDirection = GoogleARCore.DeviceCameraDirection.BackFacing;
+        isReversal = 1;
 
         Pelratec_View.Instance.Reversal.gameObject.GetComponent<Image>().sprite = Resources.Load("icon_TP_normal", typeof(Sprite)) as Sprite;
         MakerManager.ShowHideMaker(true);

@@ -257,9 +257,10 @@ public class MakerManager : MonoBehaviour
                 reminder = Instantiate(Resources.Load<GameObject>("Markers/Flag"));
                 reminder.transform.Find("title").GetComponent<VTextInterface>().RenderText = "当前位置没有太多标记哦！\n可以点击右上角小地图或者\n发表标记抢占先机！";
                 SetMaker.Inst.SetCurrentPos(reminder, 3);
+                GameObject sign = reminder;
                 StartCoroutine(DelayDoAction.DelayToInvokeDo(() =>
                 {
-                    Destroy(reminder);
+                    Destroy(sign);
                 }, 8));
                 MainScriptsObj.DebugMassage("CreatMakerList", "展示木牌:" + reminder);
             }
@@ -639,13 +640,12 @@ public class MakerManager : MonoBehaviour
             if (Physics.Raycast(ray, out hit))
             {
                 // Debounce: after one handled click, further hits are ignored for half a second.
-                if (isok)
+                if (isok && Makers.TryGetValue(hit.collider.transform.parent.gameObject.name, out MakerInfo info))
                 {
                     isok = false;
                     // Makers is keyed by the marker root's object name, so the collider hit is
                     // assumed to be a direct child of that root; a hit on anything not registered
-                    // in Makers throws here.
-                    var info = Makers[hit.collider.transform.parent.gameObject.name];
+                    // in Makers is passed over by the check above.
                     if (hit.collider.gameObject.name == "minutePage" ||
                         hit.collider.gameObject.name == "minutePage1" ||
                         hit.collider.gameObject.name == "content" ||

@@ -171,8 +171,9 @@ public class MarkerRequest : MonoBehaviour
         DateTime startTime = new DateTime(1970, 1, 1, 8, 0, 0);  //此时间时间戳换算请求数据的时间范围
         DateTime nowTime = DateTime.Now;
         int seconds = Convert.ToInt32((nowTime - startTime).TotalSeconds);
-        // Longitude, latitude and tag are appended to the query string exactly as given.
-        string url= ConstantValue.MarkerUI.Item1 + "?longitude=" + longitude + "&latitude=" + latitude + "&tag=" + tag;
+        // Longitude and latitude are appended to the query string exactly as given; the tag is
+        // escaped.
+        string url= ConstantValue.MarkerUI.Item1 + "?longitude=" + longitude + "&latitude=" + latitude + "&tag=" + Uri.EscapeDataString(tag ?? "");
 
         MainScriptsObj.DebugMassage("MarkerListGet","tag:" + tag);
         UnityWebRequest request = UnityWebRequest.Get(url);

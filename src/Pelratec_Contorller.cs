@@ -87,10 +87,12 @@ public class Pelratec_Contorller : MonoBehaviour
             Current = Current + 0.11f;
             Pelratec_View.Instance.Loading.GetComponent<Image>().fillAmount = Current / 100;
 
-            // Exact float comparison; once full, stop is requested every frame until IsRecord is
-            // cleared, and this path never clears it.
+            // fillAmount is clamped to 1, so a full bar ends the recording here as a release would.
             if (Pelratec_View.Instance.Loading.GetComponent<Image>().fillAmount == 1)
             {
+                IsRecord = false;
+                Pelratec_View.Instance.Back.gameObject.SetActive(true);
+                Pelratec_View.Instance.Photo.gameObject.SetActive(true);
                 PELRATEC_RecordVideo.Instance.OnStopRecord((vedioPath) => {
                     MainScriptsObj.Inst.UnityShootComplete("1", vedioPath);
                 });

@@ -83,10 +83,9 @@ public class SetMaker : MonoBehaviour
 
             bool is_true = false;
             RandPos = new Vector3(UnityEngine.Random.Range(min.x, max.x), UnityEngine.Random.Range(min.y, max.y), UnityEngine.Random.Range(min.z, max.z));
-            // A sample passes only if every marker passes. With no markers the count is 0 == 0, so
-            // the first sample is accepted without the camera-distance test. With CamDis (2,5),
-            // the distance to the camera must lie strictly between 2 and 5.
-            if (mD5Names.Where(a => Vector3.Distance(RandPos, v) > CamDis.x && Vector3.Distance(RandPos, v) < CamDis.y && Vector3.Distance(RandPos, a.transform.position) > Dis).Count() == mD5Names.Count())
+            // A sample passes the camera-distance test, then only if every marker is more than Dis
+            // away. With CamDis (2,5), the distance to the camera must lie strictly between 2 and 5.
+            if (Vector3.Distance(RandPos, v) > CamDis.x && Vector3.Distance(RandPos, v) < CamDis.y && mD5Names.Where(a => Vector3.Distance(RandPos, a.transform.position) > Dis).Count() == mD5Names.Count())
                 is_true = true;
             else
                 is_true = false;
@@ -141,9 +140,8 @@ public class SetMaker : MonoBehaviour
     /// <param name="distance">距离相机视野距离</param>
     public void SetCurrentPos(GameObject obj, float distance)
     {
-        // Places obj along the camera's forward direction measured from the world origin, not from
-        // the camera's position.
-        obj.transform.position = Camera.main.transform.forward * distance;
+        // Places obj along the camera's forward direction, measured from the camera's position.
+        obj.transform.position = Camera.main.transform.position + Camera.main.transform.forward * distance;
         Debug.Log(obj.transform.position);
     }
 
@@ -154,7 +152,7 @@ public class SetMaker : MonoBehaviour
     /// <param name="distance">距离相机视野距离</param>
     public void SetCurrentMarker(GameObject obj, float distance)
     {
-        obj.transform.position = Camera.main.transform.forward * distance;
+        obj.transform.position = Camera.main.transform.position + Camera.main.transform.forward * distance;
         // Turns the marker to face the camera.
         obj.transform.LookAt(Camera.main.transform.position);
         Debug.Log(obj.transform.position);

@@ -77,10 +77,12 @@ public class ShootClick_Tool : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 
     private void OnDestroy()
     {
-        // Assumes GetButton ran; if ShootEvent was never raised, btn_Lister is null and this
-        // throws.
-        btn_Lister.onClick.RemoveAllListeners();
-        btn_Lister.GetComponent<ShootClick_Tool>().onPress.RemoveAllListeners();
+        // btn_Lister stays null if ShootEvent was never raised.
+        if (btn_Lister != null)
+        {
+            btn_Lister.onClick.RemoveAllListeners();
+            btn_Lister.GetComponent<ShootClick_Tool>().onPress.RemoveAllListeners();
+        }
     }
 
     void Update()

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class TouchControl : MonoBehaviour
@@ -54,7 +55,7 @@ public class TouchControl : MonoBehaviour
                 }
 
             }
-            else //缩小
+            else if (offset < 0) //缩小
             {
                 foreach (var item in MakerManager.Makers)
                 {
@@ -72,13 +73,12 @@ public class TouchControl : MonoBehaviour
         oldTouch2 = newTouch2;
     }
     /// <summary>
-    /// Expects "(x, y, z)" as written by Vector3.ToString; float.Parse uses the current culture, so
-    /// a locale with comma decimals splits wrongly.
+    /// Expects "(x, y, z)" as written by Vector3.ToString, with '.' decimals whatever the locale.
     /// </summary>
     public static UnityEngine.Vector3 Parse(string pos)
     {
         pos = pos.Replace("(", "").Replace(")", "");
         var ps = pos.Split(',');
-        return new UnityEngine.Vector3(float.Parse(ps[0]), float.Parse(ps[1]), float.Parse(ps[2]));
+        return new UnityEngine.Vector3(float.Parse(ps[0], CultureInfo.InvariantCulture), float.Parse(ps[1], CultureInfo.InvariantCulture), float.Parse(ps[2], CultureInfo.InvariantCulture));
     }
 }

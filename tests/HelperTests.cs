@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class HelperTests : MarkerScene
@@ -16,7 +17,17 @@ public class HelperTests : MarkerScene
         float before = Distance(text, Vector3.zero);
         Run("pinch 100 600");
         Assert.InRange(Distance(text, Vector3.zero), before - 0.6f, before - 0.4f);
-        Run("pinch 600 100");
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Run("pinch 600 100");
+            Run("pinch 600 100");
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         Assert.True(Distance(text, stored) < 0.1f);
     }
 
@@ -25,11 +36,11 @@ public class HelperTests : MarkerScene
     {
         Start();
         Run("send SetCamera RefreshGps");
-        Assert.Equal(LatLong.LatLonToVec(0, 0).position.ToString(), GameObject.Find("ARCamera").transform.position.ToString());
+        Assert.Equal(LatLong.LatLonToVec(0, 0, 1000).position.ToString(), GameObject.Find("ARCamera").transform.position.ToString());
         Run("gps 22.7236 114.2167");
         Run("send SetCamera RefreshGps");
-        Assert.Equal(LatLong.LatLonToVec(22.7236f, 114.2167f).position.ToString(), GameObject.Find("ARCamera").transform.position.ToString());
-        Assert.NotEqual(LatLong.LatLonToVec(0, 0).position.ToString(), GameObject.Find("ARCamera").transform.position.ToString());
+        Assert.Equal(LatLong.LatLonToVec(22.7236f, 114.2167f, 1000).position.ToString(), GameObject.Find("ARCamera").transform.position.ToString());
+        Assert.NotEqual(LatLong.LatLonToVec(0, 0, 1000).position.ToString(), GameObject.Find("ARCamera").transform.position.ToString());
     }
 
     [Fact]
@@ -44,14 +55,15 @@ public class HelperTests : MarkerScene
     }
 
     [Fact]
-    public void VecToLatLonReadsAnEarthCentredPoint()
+    public void VecToLatLonReadsAnEarthCentredPointInLatLonToVecsAxes()
     {
         double lat = 30 * Math.PI / 180, lon = 60 * Math.PI / 180, e2 = 0.006694380004260718;
         double n = 6378.137 / Math.Sqrt(1 - e2 * Math.Sin(lat) * Math.Sin(lat));
-        Vector3 point = new Vector3((float)((n + 1) * Math.Cos(lat) * Math.Cos(lon)), (float)((n + 1) * Math.Cos(lat) * Math.Sin(lon)), (float)((n * (1 - e2) + 1) * Math.Sin(lat)));
+        Vector3 point = new Vector3((float)((n + 1) * Math.Cos(lat) * Math.Cos(lon)), (float)((n * (1 - e2) + 1) * Math.Sin(lat)), (float)((n + 1) * Math.Cos(lat) * Math.Sin(lon)));
         LatLong.GPS gps = LatLong.VecToLatLon(point);
         Assert.Equal(30, gps.latitude, 3);
         Assert.Equal(60, gps.longitude, 3);
+        Assert.Equal(60, LatLong.VecToLatLon(LatLong.LatLonToVec(30, 60, 1000).position).longitude, 3);
     }
 
     [Fact]
@@ -103,13 +115,16 @@ public class HelperTests : MarkerScene
     }
 
     [Fact]
-    public void CurrentMarkerStandsAheadOfTheCameraFacingIt()
+    public void CurrentMarkerAndNoticeStandAheadOfTheCamera()
     {
         Start();
-        GameObject marker = new GameObject("marker");
+        Camera.main.transform.position = new Vector3(1, 1, 0);
+        GameObject marker = new GameObject("marker"), notice = new GameObject("notice");
         SetMaker.Inst.SetCurrentMarker(marker, 2);
-        Assert.Equal("(0.0, 0.0, 2.0)", marker.transform.position.ToString());
+        SetMaker.Inst.SetCurrentPos(notice, 3);
+        Assert.Equal("(1.0, 1.0, 2.0)", marker.transform.position.ToString());
         Assert.Equal("(0.0, 0.0, -1.0)", marker.transform.forward.ToString());
+        Assert.Equal("(1.0, 1.0, 3.0)", notice.transform.position.ToString());
     }
 
     [Fact]

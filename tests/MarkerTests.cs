@@ -76,6 +76,20 @@ public class MarkerTests : MarkerScene
     }
 
     [Fact]
+    public void ScatteringWithNoMarkerInTheSceneStillKeepsTheCameraDistance()
+    {
+        Start();
+        for (int i = 0; i < 20; i++)
+        {
+            GameObject placed = new GameObject("placed");
+            placed.AddComponent<CybevikRetate>();
+            MakerManager.Inst.StartCoroutine(SetMaker.Inst.SetPos(placed, Vector3.zero, new Vector3(10, 2, 10), new Vector2(3, 5), 3));
+            RunUntil(() => !placed.GetComponent<CybevikRetate>().open);
+            Assert.InRange(FromCamera(placed), 3, 5);
+        }
+    }
+
+    [Fact]
     public void TagOneListsTheUsersOwnMarkers()
     {
         LaterStart("1");
@@ -169,7 +183,7 @@ public class MarkerTests : MarkerScene
         foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data"), "*", SearchOption.AllDirectories))
         {
             string target = Path.Combine(data, Path.GetRelativePath(Path.Combine(AppContext.BaseDirectory, "data"), file));
-            if (!target.EndsWith("portrait.png"))
+            if (!target.EndsWith("portrait.png") && !target.EndsWith("wave.gif"))
             {
                 File.Copy(file, target, true);
             }
@@ -180,5 +194,6 @@ public class MarkerTests : MarkerScene
         Assert.False(Host.Find("ShowHideMaker/picture-1/picture_v").activeSelf);
         Assert.False(Host.Find("ShowHideMaker/picture-1/picture_a").activeSelf);
         Assert.Null(TextureOf("ShowHideMaker/picture-1/picture_v"));
+        Assert.False(Host.Find("ShowHideMaker/gif-1/picture_a").activeSelf);
     }
 }

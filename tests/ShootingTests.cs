@@ -42,11 +42,17 @@ public class ShootingTests : MarkerScene
     public void TapTakesAPhotoOfTheScreenWithAFlash()
     {
         OpenShootingMode();
+        List<string> saved = new List<string>();
+        CapturePhoto.instance.SavePhotoToAlbum(saved.Add);
+        Assert.Empty(saved);
+        RenderTexture target = Camera.main.targetTexture = new RenderTexture(4, 4, 3);
         Run("press Btn_Camera");
         Run("release Btn_Camera");
         Assert.True(Shown("image_"));
         Run("dump");
         Assert.False(Shown("image_"));
+        Assert.Same(target, Camera.main.targetTexture);
+        Assert.False(target == null);
         string photo = Shot("0");
         Assert.StartsWith(ConstantValue.photoPath, photo);
         ImageInfo info = ImageInfo.FromStream(File.OpenRead(photo)).Value;
@@ -117,6 +123,8 @@ public class ShootingTests : MarkerScene
             OpenShootingMode();
             Run("press Btn_Camera");
             Frames(1000);
+            Assert.True(Shown("Back") && Shown("Photo"));
+            Assert.Equal(0, Host.Find("Pelratec_View/Loading").GetComponent<Image>().fillAmount);
             Run("release Btn_Camera");
             Assert.Single(Calls, c => c.StartsWith("UnityShootComplete 1"));
         }
@@ -139,15 +147,19 @@ public class ShootingTests : MarkerScene
     }
 
     [Fact]
-    public void ReversalSwitchesBackAndFrontInTurn()
+    public void ReversalSwitchesFrontAndBackInTurnFromTheBackEachTime()
     {
         OpenShootingMode();
-        foreach (var (direction, icon) in new[] { ("BackFacing", "icon_TP_normal"), ("FrontFacing", "icon_TP_pressed"), ("BackFacing", "icon_TP_normal") })
+        foreach (var (direction, icon) in new[] { ("FrontFacing", "icon_TP_pressed"), ("BackFacing", "icon_TP_normal"), ("FrontFacing", "icon_TP_pressed") })
         {
             Run("release Reversal");
             Assert.Contains("session camera: " + direction, Host.Dump());
             Assert.Equal(icon, Host.Find("Pelratec_View/Reversal").GetComponent<Image>().sprite.name);
         }
+        Run("release Back");
+        Run("send MainScriptsObj openShootingModeUnity");
+        Run("release Reversal");
+        Assert.Contains("session camera: FrontFacing", Host.Dump());
     }
 
     [Fact]
@@ -159,6 +171,8 @@ public class ShootingTests : MarkerScene
         Run("send MainScriptsObj GetPhotopath " + Shot("0"));
         RunUntil(() => Host.Find("Pelratec_View/Photo").GetComponent<Image>().sprite != null);
         Assert.Contains("Pelratec_View/Photo (0.0, 0.0, 0.0) sprite=1080x1920", Host.Dump());
+        Run("send MainScriptsObj GetPhotopath " + Path.Combine(AppContext.BaseDirectory, "data", "media", "avatar.png"));
+        RunUntil(() => Host.Find("Pelratec_View/Photo").GetComponent<Image>().sprite.texture.width == 16);
         Run("release Photo");
         Assert.Equal("UnityPreviewPhotoAlbum", Calls.Last());
     }

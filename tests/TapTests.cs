@@ -40,6 +40,12 @@ public class TapTests : MarkerScene
     {
         LaterStartWithAllMarkers();
         RunUntil(() => Host.Find("ShowHideMaker/picture-1/picture_v").activeSelf);
+        GameObject sign = new GameObject("sign"), board = new GameObject("board");
+        board.transform.SetParent(sign.transform);
+        board.AddComponent<BoxCollider>();
+        sign.transform.position = new Vector3(0, -2, 1.5f);
+        Tap("sign/board");
+        Assert.DoesNotContain(Calls, c => c.StartsWith("UnityPreviewMarkerDetailDialogs"));
         foreach (string path in new[] { "text-1/content", "picture-1/picture_v", "voice-1/minutePage" })
         {
             Tap("ShowHideMaker/" + path);
