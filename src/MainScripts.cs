@@ -7,7 +7,6 @@ using UnityEngine.SceneManagement;
 using GoogleARCoreInternal;
 using GoogleARCore.Examples.RawImage;
 using System.Collections;
-using wshioh.GifUtil;
 
 [Serializable]
 public class GpsPos

@@ -6,14 +6,6 @@ using System.IO;
 using StbImageSharp;
 using UnityEngine;
 
-namespace wshioh.GifUtil
-{
-    /// <summary>Only so that the namespace exists for the scripts' usings.</summary>
-    internal static class Namespace
-    {
-    }
-}
-
 public class UniGifTexture : MonoBehaviour
 {
     public TextAsset gifTextAsset;
