@@ -47,7 +47,7 @@ public class CapturePhoto : MonoBehaviour
             Sprite sprite = Sprite.Create(currentMat,
                 new Rect(0, 0, currentMat.width, currentMat.height),
                 new Vector2(0, 0));
-            image_.GetComponent<Image>().sprite = sprite;
+            image_.sprite = sprite;
             bytes_ = currentMat.EncodeToJPG();
             imagePath_ = ConstantValue.photoPath + GetCurTime() + ".jpg";
             File.WriteAllBytes(imagePath_, bytes_);

@@ -193,7 +193,7 @@ public class CreateMarker : MonoBehaviour
                         // empty.
                         if (String.IsNullOrEmpty(property.content + property.title))
                         {
-                            GameObject Text_bg= GetChildToName(gameObject, "Text_bg").gameObject;
+                            GameObject Text_bg= GetChildToName(gameObject, "Text_bg");
                             Text_bg.SetActive(false);
                         }
                         
@@ -277,7 +277,7 @@ public class CreateMarker : MonoBehaviour
                         }
                         int minutePage = property.markerMedias[0].duration;//音频秒数
                         GameObject voiceFrame_Plane = GetChildToName(gameObject, "voiceFrame");
-                        GameObject voiceFrame_num = GetChildToName(gameObject, "voiceFrame_num").gameObject;
+                        GameObject voiceFrame_num = GetChildToName(gameObject, "voiceFrame_num");
                         GameObject _voiceFramexulei = GetChildToName(gameObject, "voiceFramexulei");
                         // The duration is shown in seconds followed by a double-quote mark, for
                         // example 15 shows 15".
@@ -294,7 +294,7 @@ public class CreateMarker : MonoBehaviour
                             });
                         }
                         //加载音频
-                        if ((mediaType).ToString().ToLower().Contains("wav"))
+                        if (mediaType.ToLower().Contains("wav"))
                         {
                             FileDownload.Inst.GetVoice(mediaKey, AudioType.WAV, null, delegate (AudioClip audio)
                             {

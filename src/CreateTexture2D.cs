@@ -88,7 +88,7 @@ public class CreateTexture2D : MonoBehaviour
  
                 // The watermark alpha is the blend weight: alpha 0 keeps the background and alpha
                 // 1 replaces it.
-                Color final_color = Color.Lerp(bgColor, wmColor, wmColor.a / 1.0f);
+                Color final_color = Color.Lerp(bgColor, wmColor, wmColor.a);
  
                 background.SetPixel(x, y, final_color);
             }

@@ -55,13 +55,13 @@ public class LatLong : MonoBehaviour
     public static GPS VecToLatLon(Vector3 vec, double altitude = 1000)
     {
         // Y-up as LatLonToVec writes it: the planar radius from x and z, the height from y.
-        double d = Math.Sqrt((double)(vec.x * vec.x + vec.z * vec.z));
+        double d = Math.Sqrt(vec.x * vec.x + vec.z * vec.z);
         double theta = Math.Atan2((vec.y * EquatorRadius), (d * PolarRadius));
         double eDash = EccentricitySquared / (1 - EccentricitySquared);
         double stheta = Math.Sin(theta);
         double ctheta = Math.Cos(theta);
         double k = Math.Atan((vec.y + eDash * PolarRadius * stheta * stheta * stheta) / (d - EccentricitySquared * EquatorRadius * ctheta * ctheta * ctheta));
-        double phi = Math.Atan2((double)vec.z, (double)vec.x);
+        double phi = Math.Atan2(vec.z, vec.x);
         double sphi = Math.Sin(k);
         double W = EquatorRadius / Math.Sqrt(1 - EccentricitySquared * sphi * sphi);
         // The altitude parameter is overwritten locally and never returned to the caller.

@@ -551,6 +551,6 @@ public static class UniGifExpands
         }
         uniGifTexture.SetGif(MarkerId, true);
         // The animation is paused when IsStop is false and plays when it is true.
-        uniGifTexture.pauseAnimation = IsStop == false ? true : false;
+        uniGifTexture.pauseAnimation = !IsStop;
     }
 }

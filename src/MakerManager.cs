@@ -455,9 +455,8 @@ public class MakerManager : MonoBehaviour
             MD5Name[] markers = FindObjectsOfType<MD5Name>();
             foreach (var marker in markers)
             {
-                var m = (Component)marker;
-                m.gameObject.transform.SetParent(show.transform);
-                m.gameObject.SetActive(on);
+                marker.gameObject.transform.SetParent(show.transform);
+                marker.gameObject.SetActive(on);
             }
            
         }

@@ -90,8 +90,6 @@ namespace UnityEngine
 
         public Transform transform { get; }
 
-        public GameObject gameObject => this;
-
         public GameObject(string name) : this(name, false)
         {
         }
