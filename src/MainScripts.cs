@@ -438,17 +438,8 @@ public class MainScriptsObj : MonoBehaviour
     {
         // Only an exact string match counts as the latest version; "1.0" and "1.0.0" are treated
         // as different.
-        bool isNew = false;
         DebugMassage("进入版本号对比");
-        if (ServerVersion == version)
-        {
-            isNew = true;
-        }
-        else
-        {
-            isNew = false;
-        }
-        return isNew;
+        return ServerVersion == version;
     }
 
     /// <summary>

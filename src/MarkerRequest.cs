@@ -52,9 +52,6 @@ public class MarkerRequest : MonoBehaviour
     /// <returns></returns>
     public IEnumerator MarkerGuideListGet(string token, Action<List<MarkerProperty>> marker)
     {
-        DateTime startTime = new DateTime(1970, 1, 1, 8, 0, 0);  //此时间时间戳换算请求数据的时间范围
-        DateTime nowTime = DateTime.Now;
-        int seconds = Convert.ToInt32((nowTime - startTime).TotalSeconds);
         string url = ConstantValue.MarkerUI.Item4;
         UnityWebRequest request = UnityWebRequest.Get(url);
         Debug.Log("链接：" + ConstantValue.MarkerUI.Item4);
@@ -101,9 +98,6 @@ public class MarkerRequest : MonoBehaviour
     public IEnumerator ARcoreGetVersion(Action<string> version)
     {
         MainScriptsObj.DebugMassage("ARcoreGetVersion");
-        DateTime startTime = new DateTime(1970, 1, 1, 8, 0, 0);  //此时间时间戳换算请求数据的时间范围
-        DateTime nowTime = DateTime.Now;
-        int seconds = Convert.ToInt32((nowTime - startTime).TotalSeconds);
         string url = ConstantValue.MarkerUI.Item5;
         UnityWebRequest request = UnityWebRequest.Get(url);
         // The version request sends the Bearer scheme with no token, so it does not depend on a
@@ -168,9 +162,6 @@ public class MarkerRequest : MonoBehaviour
     public IEnumerator MarkerListGet(string token, string longitude, string latitude, string tag, string userId, Action<List<MarkerProperty>> marker)
     {
         Debug.Log(" ！！！！！！！获取经纬度后生成标记列表" + longitude + " : " + latitude);
-        DateTime startTime = new DateTime(1970, 1, 1, 8, 0, 0);  //此时间时间戳换算请求数据的时间范围
-        DateTime nowTime = DateTime.Now;
-        int seconds = Convert.ToInt32((nowTime - startTime).TotalSeconds);
         // Longitude and latitude are appended to the query string exactly as given; the tag is
         // escaped.
         string url= ConstantValue.MarkerUI.Item1 + "?longitude=" + longitude + "&latitude=" + latitude + "&tag=" + Uri.EscapeDataString(tag ?? "");
@@ -253,9 +244,6 @@ public class MarkerRequest : MonoBehaviour
     public IEnumerator DiggMarkerPost(string token, string markerId, Action<bool> act)
     {
         Debug.Log("markerId:" + markerId);
-        DateTime startTime = new DateTime(1970, 1, 1, 8, 0, 0);  //此时间时间戳换算请求数据的时间范围
-        DateTime nowTime = DateTime.Now;
-        int seconds = Convert.ToInt32((nowTime - startTime).TotalSeconds);
         WWWForm form = new WWWForm();
         form.AddField("markerId", markerId);
         string url= ConstantValue.MarkerUI.Item2;
@@ -309,9 +297,6 @@ public class MarkerRequest : MonoBehaviour
     /// <returns></returns>
     public IEnumerator CancelDiggMarkerPost(string token, string markerId, Action<bool> act)
     {
-        DateTime startTime = new DateTime(1970, 1, 1, 8, 0, 0);  //此时间时间戳换算请求数据的时间范围
-        DateTime nowTime = DateTime.Now;
-        int seconds = Convert.ToInt32((nowTime - startTime).TotalSeconds);
 
         WWWForm form = new WWWForm();
         form.headers["Content-Type"] = "application/json";

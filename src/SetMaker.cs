@@ -81,15 +81,10 @@ public class SetMaker : MonoBehaviour
         yield return new WaitUntil(() =>
         {
 
-            bool is_true = false;
             RandPos = new Vector3(UnityEngine.Random.Range(min.x, max.x), UnityEngine.Random.Range(min.y, max.y), UnityEngine.Random.Range(min.z, max.z));
             // A sample passes the camera-distance test, then only if every marker is more than Dis
             // away. With CamDis (2,5), the distance to the camera must lie strictly between 2 and 5.
-            if (Vector3.Distance(RandPos, v) > CamDis.x && Vector3.Distance(RandPos, v) < CamDis.y && mD5Names.Where(a => Vector3.Distance(RandPos, a.transform.position) > Dis).Count() == mD5Names.Count())
-                is_true = true;
-            else
-                is_true = false;
-            return is_true; ;
+            return Vector3.Distance(RandPos, v) > CamDis.x && Vector3.Distance(RandPos, v) < CamDis.y && mD5Names.Where(a => Vector3.Distance(RandPos, a.transform.position) > Dis).Count() == mD5Names.Count();
         });
         obj.transform.position = RandPos;
         MakerManager.Inst.SetOrDeleteToCamera(obj);
@@ -119,14 +114,9 @@ public class SetMaker : MonoBehaviour
         // movement.
         yield return new WaitUntil(() =>
         {
-            bool iscur = false;
             RandPos = new Vector3(UnityEngine.Random.Range(min.x, max.x), UnityEngine.Random.Range(min.y, max.y), UnityEngine.Random.Range(min.z, max.z));
             //如果以标记对象位置为中心在范围Dis内有其他标记对象则重新生成
-            if (Vector3.Distance(RandPos, GameObject.Find("MainCamera").transform.position) > CamDis.x && Vector3.Distance(RandPos, GameObject.Find("MainCamera").transform.position) < CamDis.y && IsInView(RandPos) && mD5Names.Where(a => Vector3.Distance(RandPos, a.transform.position) > Dis).Count() == mD5Names.Count())
-                iscur = true;
-            else
-                iscur = false;
-            return iscur; ;
+            return Vector3.Distance(RandPos, GameObject.Find("MainCamera").transform.position) > CamDis.x && Vector3.Distance(RandPos, GameObject.Find("MainCamera").transform.position) < CamDis.y && IsInView(RandPos) && mD5Names.Where(a => Vector3.Distance(RandPos, a.transform.position) > Dis).Count() == mD5Names.Count();
         });
 
         obj.transform.position = RandPos;
