@@ -33,10 +33,10 @@ public class CapturePhoto : MonoBehaviour
 
         // The capture runs before the first yield, so the file is written in the same frame this
         // is called.
-        StartCoroutine(CaptureScreenshot2(image_, texture));
+        StartCoroutine(CaptureScreenshot(image_, texture));
     }
 
-    IEnumerator CaptureScreenshot2(Image image_, Texture2D texture)
+    IEnumerator CaptureScreenshot(Image image_, Texture2D texture)
     {
         // Renders the main camera into an offscreen texture the size of the screen rather than
         // reading the back buffer.
@@ -57,12 +57,12 @@ public class CapturePhoto : MonoBehaviour
     /// <summary>
     /// 预览保存相册
     /// </summary>
-    public void SavePhotoToAlbum(System.Action<string> imagePath)
+    public void SavePhotoToAlbum(System.Action<string> action)
     {
         // bytes_ stays null until a capture has run, and again once the retake deletes it.
-        if (bytes_ != null && bytes_.Length != 0 && !imagePath.Equals(""))
+        if (bytes_ != null && bytes_.Length != 0 && !action.Equals(""))
         {
-            imagePath.Invoke(imagePath_);
+            action.Invoke(imagePath_);
             Debug.Log(string.Format("截屏了一张图片: {0}", imagePath_));
         }
     }

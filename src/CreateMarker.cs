@@ -171,8 +171,8 @@ public class CreateMarker : MonoBehaviour
                 if (IsBg)
                 {
                     GameObject Bg = GetChildToName(gameObject, "Bg");
-                    Texture2D lefintBg = Resources.Load<Texture2D>("My_Bg_T");
-                    Bg.GetComponent<Renderer>().material.mainTexture = lefintBg;
+                    Texture2D myBg = Resources.Load<Texture2D>("My_Bg_T");
+                    Bg.GetComponent<Renderer>().material.mainTexture = myBg;
                 }
              
             }
@@ -224,8 +224,8 @@ public class CreateMarker : MonoBehaviour
                                       if (IsBg)
                                       {
                                           GameObject Bg = pictureFrame_Plane_V.transform.GetChild(0).gameObject;
-                                          Texture2D lefintBg = Resources.Load<Texture2D>("My_Bg_V");
-                                          Bg.GetComponent<Renderer>().material.mainTexture = lefintBg;
+                                          Texture2D myBg = Resources.Load<Texture2D>("My_Bg_V");
+                                          Bg.GetComponent<Renderer>().material.mainTexture = myBg;
                                       }
 
                                   }
@@ -238,8 +238,8 @@ public class CreateMarker : MonoBehaviour
                                       if (IsBg)
                                       {
                                           GameObject Bg = pictureFrame_Plane_A.transform.GetChild(0).gameObject;
-                                          Texture2D lefintBg = Resources.Load<Texture2D>("My_Bg_A");
-                                          Bg.GetComponent<Renderer>().material.mainTexture = lefintBg;
+                                          Texture2D myBg = Resources.Load<Texture2D>("My_Bg_A");
+                                          Bg.GetComponent<Renderer>().material.mainTexture = myBg;
                                       }
                                   }
                               });
@@ -257,8 +257,8 @@ public class CreateMarker : MonoBehaviour
                             if (IsBg)
                             {
                                 GameObject Bg = minute1.transform.GetChild(0).gameObject;
-                                Texture2D lefintBg = Resources.Load<Texture2D>("My_Bg_Voice");
-                                Bg.GetComponent<Renderer>().material.mainTexture = lefintBg;
+                                Texture2D myBg = Resources.Load<Texture2D>("My_Bg_Voice");
+                                Bg.GetComponent<Renderer>().material.mainTexture = myBg;
                             }
 
                          
@@ -270,19 +270,19 @@ public class CreateMarker : MonoBehaviour
                             if (IsBg)
                             {
                                 GameObject Bg = minute1.transform.GetChild(0).gameObject;
-                                Texture2D lefintBg = Resources.Load<Texture2D>("My_Bg_TVoice");
-                                Bg.GetComponent<Renderer>().material.mainTexture = lefintBg;
+                                Texture2D myBg = Resources.Load<Texture2D>("My_Bg_TVoice");
+                                Bg.GetComponent<Renderer>().material.mainTexture = myBg;
 
                             }
                         }
-                        int minutePage = property.markerMedias[0].duration;//音频秒数
+                        int duration = property.markerMedias[0].duration;//音频秒数
                         GameObject voiceFrame_Plane = GetChildToName(gameObject, "voiceFrame");
                         GameObject voiceFrame_num = GetChildToName(gameObject, "voiceFrame_num");
                         GameObject _voiceFramexulei = GetChildToName(gameObject, "voiceFramexulei");
                         // The duration is shown in seconds followed by a double-quote mark, for
                         // example 15 shows 15".
-                        VtextExpands.TimeCount(voiceFrame_num.GetComponent<VTextInterface>(), minutePage + "\"");
-                        Debug.Log(minutePage + "音频秒数");
+                        VtextExpands.TimeCount(voiceFrame_num.GetComponent<VTextInterface>(), duration + "\"");
+                        Debug.Log(duration + "音频秒数");
 
                         //加载图片的
                         if (!String.IsNullOrEmpty(cover))
@@ -324,8 +324,8 @@ public class CreateMarker : MonoBehaviour
                                 if (IsBg)
                                 {
                                     GameObject Bg = videoFrame_Plane_V.transform.GetChild(0).gameObject;
-                                    Texture2D lefintBg = Resources.Load<Texture2D>("My_Bg_V");
-                                    Bg.GetComponent<Renderer>().material.mainTexture = lefintBg;
+                                    Texture2D myBg = Resources.Load<Texture2D>("My_Bg_V");
+                                    Bg.GetComponent<Renderer>().material.mainTexture = myBg;
                                 }
                             }
                             else
@@ -337,8 +337,8 @@ public class CreateMarker : MonoBehaviour
                                 if (IsBg)
                                 {
                                     GameObject Bg = videoFrame_Plane_A.transform.GetChild(0).gameObject;
-                                    Texture2D lefintBg = Resources.Load<Texture2D>("My_Bg_A");
-                                    Bg.GetComponent<Renderer>().material.mainTexture = lefintBg;
+                                    Texture2D myBg = Resources.Load<Texture2D>("My_Bg_A");
+                                    Bg.GetComponent<Renderer>().material.mainTexture = myBg;
                                 }
                             }
                         });

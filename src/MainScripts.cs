@@ -468,11 +468,11 @@ public class MainScriptsObj : MonoBehaviour
         });
     }
 
-    /// <param name="BaW">相机打开情况 0：打开失败 1：打开成功</param>
-    public void sendCameraStatusUnity(string BaW)
+    /// <param name="cameraStatus">相机打开情况 0：打开失败 1：打开成功</param>
+    public void sendCameraStatusUnity(string cameraStatus)
     {
-        DebugMassage("sendCameraStatusUnity:" + BaW);
-        if (BaW == "0")
+        DebugMassage("sendCameraStatusUnity:" + cameraStatus);
+        if (cameraStatus == "0")
         {
             PlayerPrefs.SetString("IsRecord", "0");
         }

@@ -323,35 +323,35 @@ public class MakerManager : MonoBehaviour
     }
 
     //创建当前标记
-    public IEnumerator CreatCurrentMaker(GameObject andyObject, Vector3 size, Vector2 CamDis, float Dis,MarkerProperty _markerProperty=null, MakerType makerType = MakerType.Normal, float secd = 0)
+    public IEnumerator CreatCurrentMaker(GameObject markerObject, Vector3 size, Vector2 CamDis, float Dis,MarkerProperty _markerProperty=null, MakerType makerType = MakerType.Normal, float secd = 0)
     {
         // The entry is registered only after placement finishes, so a marker is absent from Makers
         // while it is still being positioned.
-        yield return StartCoroutine(SetMaker.Inst.SetCurrentPos(andyObject, size, CamDis, Dis));
-        MakerInfo myScript = new MakerInfo();
-        myScript.MakerType = makerType;
-        myScript.GameObject = andyObject;
-        myScript.Vector3 = andyObject.transform.localPosition.ToString();
-        myScript.MarkerProperty = _markerProperty;
+        yield return StartCoroutine(SetMaker.Inst.SetCurrentPos(markerObject, size, CamDis, Dis));
+        MakerInfo makerInfo = new MakerInfo();
+        makerInfo.MakerType = makerType;
+        makerInfo.GameObject = markerObject;
+        makerInfo.Vector3 = markerObject.transform.localPosition.ToString();
+        makerInfo.MarkerProperty = _markerProperty;
         // Adding and overwriting by name means a marker that is created again replaces its old
         // entry instead of throwing on a duplicate key.
-        if (!Makers.ContainsKey(andyObject.name))
+        if (!Makers.ContainsKey(markerObject.name))
         {
-            Makers.Add(andyObject.name, myScript);
+            Makers.Add(markerObject.name, makerInfo);
         }
         else
         {
-            Makers[andyObject.name] = myScript;
+            Makers[markerObject.name] = makerInfo;
         }
 
         if (makerType == MakerType.Board)
         {
             yield return new WaitForSeconds(secd);
-            if (Makers.ContainsKey(_markerProperty.id) && Makers[_markerProperty.id].GameObject == andyObject)
+            if (Makers.ContainsKey(_markerProperty.id) && Makers[_markerProperty.id].GameObject == markerObject)
             {
                 Makers.Remove(_markerProperty.id);
             }
-            Destroy(andyObject);
+            Destroy(markerObject);
         }
     }
     //设置当前标记
@@ -366,22 +366,22 @@ public class MakerManager : MonoBehaviour
     }
 
     //创建随机标记
-    public IEnumerator CreatRandomMaker(GameObject andyObject, MarkerProperty _markerProperty, Vector3 Center, MakerType makerType)
+    public IEnumerator CreatRandomMaker(GameObject markerObject, MarkerProperty _markerProperty, Vector3 Center, MakerType makerType)
     {
         yield return StartCoroutine(
-            SetMaker.Inst.SetPos(andyObject, Center, new Vector3(10, 2, 10), new Vector2(3, 5), 3f));
-        MakerInfo myScript = new MakerInfo();
-        myScript.MakerType = makerType;
-        myScript.GameObject = andyObject;
-        myScript.Vector3 = andyObject.transform.localPosition.ToString();
-        myScript.MarkerProperty = _markerProperty;
-        if (!Makers.ContainsKey(andyObject.name))
+            SetMaker.Inst.SetPos(markerObject, Center, new Vector3(10, 2, 10), new Vector2(3, 5), 3f));
+        MakerInfo makerInfo = new MakerInfo();
+        makerInfo.MakerType = makerType;
+        makerInfo.GameObject = markerObject;
+        makerInfo.Vector3 = markerObject.transform.localPosition.ToString();
+        makerInfo.MarkerProperty = _markerProperty;
+        if (!Makers.ContainsKey(markerObject.name))
         {
-            Makers.Add(andyObject.name, myScript);
+            Makers.Add(markerObject.name, makerInfo);
         }
         else
         {
-            Makers[andyObject.name] = myScript;
+            Makers[markerObject.name] = makerInfo;
         }
     }
 
@@ -554,9 +554,9 @@ public class MakerManager : MonoBehaviour
     {
         // Lookups by marker.id rely on the marker object being named after its id, which is the
         // key CreatCurrentMaker and CreatRandomMaker register under.
-        GameObject andyObject = Makers[marker.id].GameObject;
-        var numObj = CreateMarker.Inst.GetChildToName(andyObject, "diggCount_num");
-        var iconObj = CreateMarker.Inst.GetChildToName(andyObject, "diggCount_icon");
+        GameObject markerObject = Makers[marker.id].GameObject;
+        var numObj = CreateMarker.Inst.GetChildToName(markerObject, "diggCount_num");
+        var iconObj = CreateMarker.Inst.GetChildToName(markerObject, "diggCount_icon");
 
         VtextExpands.DiggCount(numObj.GetComponent<VTextInterface>(), marker.diggCount.ToString());
 
@@ -698,12 +698,12 @@ public class MakerManager : MonoBehaviour
     /// <summary>
     /// 取消摄像机跟随
     /// </summary>
-    /// <param name="andyObject"></param>
-    public void SetOrDeleteToCamera(GameObject andyObject)
+    /// <param name="markerObject"></param>
+    public void SetOrDeleteToCamera(GameObject markerObject)
     {
-        if (andyObject != null)
+        if (markerObject != null)
         {
-            andyObject.GetComponent<CybevikRetate>().open = false;
+            markerObject.GetComponent<CybevikRetate>().open = false;
         }
     }
 

@@ -36,7 +36,7 @@ public class PELRATEC_RecordVideo : MonoBehaviour
     /// <summary>
     /// 结束录像；未在录像时不做任何事
     /// </summary>
-    public void OnStopRecord(Action<string> videoPath)
+    public void OnStopRecord(Action<string> action)
     {
         if (video == null)
         {
@@ -44,6 +44,6 @@ public class PELRATEC_RecordVideo : MonoBehaviour
         }
         video.Close();
         video = null;
-        videoPath?.Invoke(videoFile);
+        action?.Invoke(videoFile);
     }
 }
